@@ -1261,7 +1261,7 @@ namespace VDMan
 			try {
 				dataFolderPath = util.getDataFolder();
 			} catch(System.IO.DirectoryNotFoundException) {
-				FileInfo fileInfo = new FileInfo (Process.GetCurrentProcess().MainModule.FileName);
+				FileInfo fileInfo = new FileInfo (Application.ExecutablePath);
 				string applicationRootDirectory = fileInfo.DirectoryName;
 
 				readMachineConfig(applicationRootDirectory + @"\machines.xml");
