@@ -95,7 +95,8 @@ namespace VDMan.Tests
 		}
 
 		/// <summary>
-		/// Runs open and answers each dialog it shows, in turn, with the next answer.
+		/// Runs open and answers each dialog it shows, in turn, with the next answer; a dialog
+		/// with no answer left fails the test.
 		/// </summary>
 		protected static void Answer(Action open, params Action<Form>[] answers)
 		{
@@ -106,7 +107,7 @@ namespace VDMan.Tests
 			timer.Tick += (sender, e) =>
 			{
 				Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && !seen.Contains(f));
-				if (dialog == null || queue.Count == 0)
+				if (dialog == null)
 				{
 					return;
 				}
@@ -114,6 +115,10 @@ namespace VDMan.Tests
 				timer.Stop();
 				try
 				{
+					if (queue.Count == 0)
+					{
+						throw new InvalidOperationException("No answer for the dialog " + dialog);
+					}
 					queue.Dequeue()(dialog);
 				}
 				catch (Exception ex)
