@@ -69,13 +69,13 @@ class Disk:
         return [n for n in range(2, CLUSTERS) if self.get(n) == 0]
 
     def entries(self):
-        """(index, raw 32 bytes) of each file in the root directory."""
+        """The raw 32 bytes of each file's entry in the root directory."""
         for i in range(ROOT_ENTRIES):
             entry = self.root[i * 32:(i + 1) * 32]
             if entry[0] == 0:
                 return
             if entry[0] != 0xE5 and not entry[11] & 0x08:
-                yield i, entry
+                yield entry
 
     def save(self):
         for first in FAT_SECTORS:
