@@ -34,6 +34,9 @@ namespace VDMan.Tests
 			{
 				about = dialog;
 				Assert.Contains(All(dialog), c => c.Text == "仮想フロッピーディスクマネージャ");
+				Label version = Find<Label>(dialog, "labelVersion");
+				Assert.Matches(@"^バージョン \d+\.\d+\.\d+$", version.Text);
+				Assert.True(TextRenderer.MeasureText(version.Text, version.Font).Width <= version.Width);
 				Click(dialog, "buttonOK");
 			});
 
