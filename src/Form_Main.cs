@@ -737,9 +737,10 @@ namespace VDMan
 					text_Sav[i].Text != null && text_Sav[i].Text.Length > 0)
 				{
 					try {
-						// 正常にコピーできない可能性は許容
 						File.Copy(text_Sav[i].Text, machine.getSavFileName(i), true);
-					} catch {
+					} catch (Exception) {
+						MessageBox.Show(this, "仮想フロッピーディスク\n" + text_Sav[i].Text + "\nのコピーに失敗しました。\nファイルを確認してください。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						return;
 					}
 					fileInfo = new FileInfo(text_Sav[i].Text);
 					beforeLastWriteTime[i] = fileInfo.LastWriteTime;
@@ -765,6 +766,7 @@ namespace VDMan
 				// to avoid excess 100% CPU
 				System.Threading.Thread.Sleep(1);
 			}
+			exProc.Dispose();
 
 			// re-enabling the window
 			this.Enabled = true;
@@ -879,8 +881,12 @@ namespace VDMan
 					saveFileDialog.DefaultExt = "sav";
 					saveFileDialog.Filter = "仮想フロッピーディスクファイル(*.SAV)|*.SAV";
 					if (saveFileDialog.ShowDialog(this) == DialogResult.OK){
-						File.Copy(machine.getSavFileName(i), saveFileDialog.FileName, true);
-						comboBox_UserFile.Items.Add(saveFileDialog.FileName);
+						try {
+							File.Copy(machine.getSavFileName(i), saveFileDialog.FileName, true);
+							comboBox_UserFile.Items.Add(saveFileDialog.FileName);
+						} catch (Exception) {
+							MessageBox.Show(this, "仮想フロッピーディスク\n" + saveFileDialog.FileName + "\nへの保存に失敗しました。\nファイルを確認してください。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Error);
+						}
 					}
 				}
 			}
@@ -924,7 +930,7 @@ namespace VDMan
 					XmlDoc.WriteWhitespace("\r\n");
 
 					XmlDoc.WriteStartElement("Description");
-					if (machine.ExecutePath != null){
+					if (machine.Description != null){
 						XmlDoc.WriteString(machine.Description);
 					}
 					XmlDoc.WriteEndElement();
@@ -964,6 +970,7 @@ namespace VDMan
 			catch
 			{
 				isSucceeded = false;
+				MessageBox.Show(this, "設定を保存できませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			finally
 			{
@@ -1024,6 +1031,7 @@ namespace VDMan
 			catch
 			{
 				isSucceeded = false;
+				MessageBox.Show(this, "設定を保存できませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 			finally
 			{
@@ -1062,6 +1070,7 @@ namespace VDMan
 					xs.Serialize(fs, s);
 				}
 			} catch {
+				MessageBox.Show(this, "設定を保存できませんでした。", "エラー", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				return false;
 			}
 
@@ -1347,6 +1356,7 @@ namespace VDMan
 			}
 
 			exProc.WaitForExit();
+			exProc.Dispose();
 			comboBox_UserFile.Items.Add(importdst);
 
 			return;
@@ -1386,6 +1396,7 @@ namespace VDMan
 					break;
 				}
 				exProc.WaitForExit ();
+				exProc.Dispose();
 			}
 			return;
 		}

@@ -43,14 +43,18 @@ namespace VDMan.Tests
 		}
 
 		[Fact]
-		public void RegistSavesTheEmulatorsSlotFileAndListsIt()
+		public void RegistSavesTheEmulatorsSlotFileAndListsItOrSaysItCannot()
 		{
 			string slot = Path.Combine(Dir, "DISK1.SAV");
 			File.WriteAllBytes(slot, Enumerable.Range(0, 516).Select(i => (byte)i).ToArray());
-			SaveProfile("/opt/emu", slot, "A");
+			SaveProfile("/opt/emu", slot, "A", Path.Combine(Dir, "DISK2.SAV"), "B");
 			Form_Main form = Start();
 			Find<ComboBox>(form, "comboBoxMachines").SelectedIndex = 0;
 			string saved = Path.Combine(Dir, "saved.sav");
+
+			Answer(() => Click(form, "buttonRegistSav2"), FileName(saved),
+				Message("仮想フロッピーディスク\n" + saved + "\nへの保存に失敗しました。\nファイルを確認してください。"));
+			Assert.Empty(Find<ComboBox>(form, "comboBox_UserFile").Items);
 
 			Answer(() => Click(form, "buttonRegistSav1"), FileName(saved));
 

@@ -112,11 +112,11 @@ namespace VDMan.Tests
 		}
 
 		[Fact]
-		public void RunRefusesNoEmulatorTheSameFileTwiceAndAnEmulatorThatCannotStart()
+		public void RunRefusesNoEmulatorTheSameFileTwiceAFileThatCannotBeCopiedInAndAnEmulatorThatCannotStart()
 		{
-			SaveProfile(Path.Combine(Dir, "no-such-emulator"), Path.Combine(Dir, "A.SAV"), "A", Path.Combine(Dir, "B.SAV"), "B");
+			SaveProfile(Path.Combine(Dir, "no-such-emulator"), Path.Combine(Dir, "A.SAV"), "A", Path.Combine(Dir, "missing", "B.SAV"), "B");
 			Form_Main form = Start();
-			string disk = NewSav("user.sav");
+			string disk = NewSav("user.sav"), other = NewSav("other.sav");
 			Action run = () => Click(form, "button_Run");
 
 			Answer(run, Message("起動するMSX PLAYerを選択してください。"));
@@ -125,6 +125,9 @@ namespace VDMan.Tests
 			Find<TextBox>(form, "textBox_ImageFile1").Text = disk;
 			Find<TextBox>(form, "textBox_ImageFile2").Text = disk.ToUpper();
 			Answer(run, Message("同じファイルを複数の仮想フロッピーディスクに割り当てることはできません。"));
+
+			Find<TextBox>(form, "textBox_ImageFile2").Text = other;
+			Answer(run, Message("仮想フロッピーディスク\n" + other + "\nのコピーに失敗しました。\nファイルを確認してください。"));
 
 			Find<TextBox>(form, "textBox_ImageFile2").Text = "";
 			Answer(run, Message("MSX PLAYerを実行できませんでした。"));
