@@ -936,7 +936,7 @@ namespace VDMan
 					XmlDoc.WriteEndElement();
 					XmlDoc.WriteWhitespace("\r\n");
 
-					for (int j = 0; j < 16; ++j)
+					for (int j = 0; j < Machine.MaxSavFiles; ++j)
 					{
 						XmlDoc.WriteStartElement("SavFile");
 						XmlDoc.WriteWhitespace("\r\n");
@@ -1142,14 +1142,14 @@ namespace VDMan
 								if (XmlDoc.IsStartElement("Name")){
 									string fileName = XmlDoc.ReadElementString("Name");
 									if (fileName != null){
-										if (saveVfdFileIndex < 16){
+										if (saveVfdFileIndex < Machine.MaxSavFiles){
 											machine.setSavFileName(fileName, saveVfdFileIndex);
 										}
 									}
 								} else if (XmlDoc.IsStartElement("Description")){
 									string description = XmlDoc.ReadElementString("Description");
 									if (description != null){
-										if (saveVfdFileIndex < 16){
+										if (saveVfdFileIndex < Machine.MaxSavFiles){
 											machine.setSavFileDescription(description, saveVfdFileIndex);
 										}
 									}
@@ -1297,7 +1297,7 @@ namespace VDMan
 			for (int i = 0; i < machines.Count; ++i){
 				Machine machine = (Machine) machines[i];
 				machine.ExecutePath = machine.ExecutePath.Replace("%PROGRAM FILES%", programFiles);
-				for (int j = 0; j < 16; ++j){
+				for (int j = 0; j < Machine.MaxSavFiles; ++j){
 					machine.setSavFileName(machine.getSavFileName(j).Replace("%PROGRAM FILES%", programFiles), j);
 					machine.setSavFileName(machine.getSavFileName(j).Replace("%APPLICATION DATA%", applicationData), j);
 				}

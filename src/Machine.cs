@@ -5,7 +5,7 @@ namespace VDMan
 	/// </summary>
 	public class Machine
 	{
-		public const int MaxMachines = 16;
+		public const int MaxSavFiles = 16;
 
 		private string	executeFile;	// 実行ファイル名
 		private string	desc;			// 仮想マシンの説明
@@ -14,10 +14,10 @@ namespace VDMan
 
 		public Machine()
 		{
-			// Both arrays hold MaxMachines (16) slots per profile, though the dialog only reads
+			// Both arrays hold MaxSavFiles (16) slots per profile, though the dialog only reads
 			// and writes slots 0 to 3. Unset slots stay null, so readers must treat null as empty.
-			savFiles = new string[MaxMachines];
-			savDescriptions = new string[MaxMachines];
+			savFiles = new string[MaxSavFiles];
+			savDescriptions = new string[MaxSavFiles];
 		}
 
 		public string ExecutePath
@@ -33,7 +33,7 @@ namespace VDMan
 		}
 
 		/// <summary>
-		/// The index must lie in 0 to MaxMachines-1; anything else throws IndexOutOfRangeException.
+		/// The index must lie in 0 to MaxSavFiles-1; anything else throws IndexOutOfRangeException.
 		/// </summary>
 		public string getSavFileName( int no )
 		{
