@@ -700,8 +700,8 @@ namespace VDMan
 		private void executePlayer()
 		{
 			Process exProc;
-			DateTime[] beforeLastWriteTime = new DateTime[4];
-			DateTime[] afterLastWriteTime  = new DateTime[4];
+			DateTime[] beforeLastWriteTime = new DateTime[VFD_FILES];
+			DateTime[] afterLastWriteTime  = new DateTime[VFD_FILES];
 			FileInfo fileInfo;
 			string playerName;
 
@@ -715,9 +715,9 @@ namespace VDMan
 			Machine machine = (Machine) machines[comboBoxMachines.SelectedIndex];
 			playerName = machine.ExecutePath;
 
-			for (int i = 0; i < 4; ++i)
+			for (int i = 0; i < VFD_FILES; ++i)
 			{
-				for (int j = i + 1; j < 4; ++j)
+				for (int j = i + 1; j < VFD_FILES; ++j)
 				{
 					if (text_Sav[i].Text.Length > 0 &&
 						text_Sav[j].Text.Length > 0 &&
