@@ -22,8 +22,8 @@ namespace VDMan
 			if (m.Msg == 0x2E0) // WM_DPICHANGED 
 			{
 				uint xdpi, ydpi;
-				int r = GetDpiForMonitor(MonitorFromWindow(this.Handle, 0x00000002), 0, out xdpi, out ydpi);
-				dpiNew = (float)ydpi;
+				GetDpiForMonitor(MonitorFromWindow(this.Handle, 0x00000002), 0, out xdpi, out ydpi);
+				dpiNew = ydpi;
 				// dpiOld stays zero until OnLoad runs, so a density change before load is ignored;
 				// the zero check also keeps the division in ApplyNewScale from dividing by zero.
 				if (dpiOld != 0f && dpiOld != dpiNew)

@@ -875,7 +875,6 @@ namespace VDMan
 				if (sender == button_RegistSav[i])
 				{
 					Machine machine = (Machine)machines[comboBoxMachines.SelectedIndex];
-					machine.getSavFileName(i);
 					SaveFileDialog saveFileDialog = new SaveFileDialog();
 					saveFileDialog.Title = "保存先仮想フロッピーディスクファイルの指定";
 					saveFileDialog.DefaultExt = "sav";
@@ -1229,8 +1228,6 @@ namespace VDMan
 		{
 			string dataFolderPath;
 
-			bool isSucceeded = true;
-
 			Setting s;
 
 			// データフォルダのパスを取得する。
@@ -1260,7 +1257,7 @@ namespace VDMan
 			textBox_ImageFile3.Text = s.SavFile3;
 			textBox_ImageFile4.Text = s.SavFile4;
 
-			return isSucceeded;
+			return true;
 		}
 
 		private void readSetting(){
