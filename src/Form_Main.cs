@@ -606,31 +606,11 @@ namespace VDMan
 			base.Dispose(disposing);
 		}
 
-		protected override void WndProc(ref Message m)
-		{
-			base.WndProc(ref m);
-			const int WM_DPICHANGED = 0x02e0;
-			if (m.Msg == WM_DPICHANGED)
-			{
-				uint dpiX;
-				uint dpiY;
-				GetDpiForMonitor(MonitorFromWindow(this.Handle, 2), 0, out dpiX, out dpiY);
-				this.dpiNew = dpiY;
-				if (this.dpiOld != 0 && this.dpiOld != this.dpiNew)
-				{
-					this.ApplyNewScale();
-				}
-			}
-		}
-
 		/// <summary>
 		/// 台紙フォームがロードされるときに実行されるイベント
 		/// </summary>
 		private void Form_Main_Load(object sender, System.EventArgs e)
 		{
-			this.dpiOld = this.CurrentAutoScaleDimensions.Height;
-			this.dpiNew = this.dpiOld;
-
 			// テキストボックスを配列にまとめる
 			text_Sav = new System.Windows.Forms.TextBox[VFD_FILES];
 			text_Sav[0] = textBox_ImageFile1;
