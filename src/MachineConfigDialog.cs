@@ -73,12 +73,12 @@ namespace VDMan
 				config = value;
 
 				comboBoxMachine.Items.Clear();
-				Machine mm;
+				Machine machine;
             
 				for( int i=0 ; i<config.Count ; i++ )
 				{
-					mm = (Machine)config[i];
-					comboBoxMachine.Items.Add( mm.Description );
+					machine = (Machine)config[i];
+					comboBoxMachine.Items.Add( machine.Description );
 				}
 			}
 		}
@@ -638,7 +638,7 @@ namespace VDMan
 		{
 			// An empty name is rejected before anything is stored. Duplicate names are accepted,
 			// giving two combo entries with the same text.
-			Machine tmp = new Machine();
+			Machine machine = new Machine();
 
 			if( comboBoxMachine.Text.Length <= 0 )
 			{
@@ -646,8 +646,8 @@ namespace VDMan
 				return;
 			}
 
-			setMachineInfo( tmp );
-			config.Add( tmp );
+			setMachineInfo( machine );
+			config.Add( machine );
 
 			// Appending to both lists keeps combo index i in step with config[i]; setting
 			// SelectedIndex fires selectMachines, which loads the new profile back and records it
@@ -787,8 +787,8 @@ namespace VDMan
 			// its combo entry.
 			if( nowSelected > -1 )
 			{
-				Machine tmp = (Machine)config[nowSelected];
-				setMachineInfo( tmp );
+				Machine machine = (Machine)config[nowSelected];
+				setMachineInfo( machine );
 				comboBoxMachine.Items[nowSelected] = comboBoxMachine.Text;
 			}
 		}

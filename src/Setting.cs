@@ -7,7 +7,7 @@ namespace VDMan
 		private string	file3;
 		private string	file4;
 		private int		selItem;
-		private bool	runOnce;
+		private bool	firstRun;
 
 		public Setting()
 		{
@@ -18,7 +18,7 @@ namespace VDMan
 			// -1 means no emulator profile has been chosen yet.
 			selItem = -1;
 			// Starts true so a new Setting counts as a first run until the caller clears it.
-			runOnce = true;
+			firstRun = true;
 		}
 
 		public string SavFile1
@@ -53,8 +53,8 @@ namespace VDMan
 
 		public bool IsFirstRun
 		{
-			get{ return runOnce; }
-			set{ runOnce = value; }
+			get{ return firstRun; }
+			set{ firstRun = value; }
 		}
 	}
 }
